@@ -13,6 +13,26 @@ namespace flex_licensing
         private static String COMP_SOURCE = "flex_licensing";
         private static String COMMA_SPACE = ", ";
 
+        public unsafe CLicenseManager()
+        {
+            baseClass = Module1.CreateLicenseManager();
+        }
+
+        public unsafe void AddFeature(String feature)
+        {
+            Module1.AddFeature(baseClass, feature);
+        }
+
+        /// <summary>
+        /// Frees the native object and its names. baseClass is null afterwards, so a second call
+        /// does nothing.
+        /// </summary>
+        private unsafe void ReleaseBaseClass()
+        {
+            Module1.DeleteLicenseManager(baseClass);
+            baseClass = null;
+        }
+
         /// <summary>
         /// Returns the runtime's own status. If it throws, prints the message and returns 0.
         /// </summary>
