@@ -15,12 +15,12 @@ namespace flex_licensing
 
         public unsafe CLicenseManager()
         {
-            baseClass = Module1.CreateLicenseManager();
+            baseClass = NativeMethods.CreateLicenseManager();
         }
 
         public unsafe void AddFeature(String feature)
         {
-            Module1.AddFeature(baseClass, feature);
+            NativeMethods.AddFeature(baseClass, feature);
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace flex_licensing
         /// </summary>
         private unsafe void ReleaseBaseClass()
         {
-            Module1.DeleteLicenseManager(baseClass);
+            NativeMethods.DeleteLicenseManager(baseClass);
             baseClass = null;
         }
 
@@ -43,7 +43,7 @@ namespace flex_licensing
 
             try
             {
-                status = Module1.__crt_dll_initialize();
+                status = NativeMethods.__crt_dll_initialize();
             }
             catch (Exception ex)
             {
@@ -65,7 +65,7 @@ namespace flex_licensing
 
             try
             {
-                status = Module1.__crt_dll_terminate();
+                status = NativeMethods.__crt_dll_terminate();
             }
             catch (Exception ex)
             {
@@ -79,7 +79,7 @@ namespace flex_licensing
 
         public unsafe void ClearFeatures()
         {
-            Module1.ClearFeatures(baseClass);
+            NativeMethods.ClearFeatures(baseClass);
         }
         /// <summary>
         /// The setter adds each item through AddFeature without clearing first. Call ClearFeatures
@@ -112,9 +112,9 @@ namespace flex_licensing
                 a_features = new ArrayList();
 
                 // The native count is read again on every pass.
-                for (index = 0; index < Module1.GetListCount(&baseClass->featureList); ++index)
+                for (index = 0; index < NativeMethods.GetListCount(&baseClass->featureList); ++index)
                 {
-                    feature = new String(Module1.GetCString(Module1.GetListAt(&baseClass->featureList, index)));
+                    feature = new String(NativeMethods.GetCString(NativeMethods.GetListAt(&baseClass->featureList, index)));
                     a_features.Add(feature);
                 }
                 return a_features;

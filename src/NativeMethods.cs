@@ -28,7 +28,7 @@ namespace flex_licensing
     /// The native functions CLicenseManager calls. Every block is taken from and given back to
     /// unmanaged memory through Marshal.
     /// </summary>
-    internal static unsafe partial class Module1
+    internal static unsafe partial class NativeMethods
     {
         public static CFlexLicenseManager* CreateLicenseManager()
         {

@@ -5,7 +5,7 @@ using System;
 
 namespace flex_licensing
 {
-    internal static partial class Module1
+    internal static partial class NativeMethods
     {
         private static bool crtStarted = false;
 
