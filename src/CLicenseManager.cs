@@ -36,10 +36,9 @@ namespace flex_licensing
         /// <summary>
         /// Returns the runtime's own status. If it throws, prints the message and returns 0.
         /// </summary>
-        public static unsafe int minitialize()
+        public static int minitialize()
         {
             int status = 1;
-            Exception e = null;
 
             try
             {
@@ -47,8 +46,7 @@ namespace flex_licensing
             }
             catch (Exception ex)
             {
-                e = ex;
-                Console.WriteLine(e.Message);
+                Console.WriteLine(ex.Message);
                 status = 0;
             }
             return status;
@@ -58,10 +56,9 @@ namespace flex_licensing
         /// Same contract as minitialize: the runtime's status, or 0 after printing the message of a
         /// thrown exception.
         /// </summary>
-        public static unsafe int mterminate()
+        public static int mterminate()
         {
             int status = 1;
-            Exception e = null;
 
             try
             {
@@ -69,8 +66,7 @@ namespace flex_licensing
             }
             catch (Exception ex)
             {
-                e = ex;
-                Console.WriteLine(e.Message);
+                Console.WriteLine(ex.Message);
                 status = 0;
             }
 
@@ -91,13 +87,12 @@ namespace flex_licensing
             {
                 int i = 0;
                 String feature = null;
-                ArrayList a_features = value;
 
-                for (i = 0; i < a_features.Count; ++i)
+                for (i = 0; i < value.Count; ++i)
                 {
                     // Every item must be a String, or the cast throws InvalidCastException. A null
                     // value list throws before any item is added.
-                    feature = (String)a_features[i];
+                    feature = (String)value[i];
                     AddFeature(feature);
                 }
             }
@@ -127,7 +122,6 @@ namespace flex_licensing
             // Mapped numbers start here: -1 becomes 3281, -2 becomes 3282, and so on.
             const int firstErrNo = 3281;
             int error_code = errNo;
-            Object item = null;
 
             // Zero is returned as is, and so is any nonzero code with no FLEXLM_ERRORS member.
             if (errNo != 0)
@@ -143,8 +137,7 @@ namespace flex_licensing
                 // distinct, so at most one matches.
                 for (i = 0; i < fError_Codes.Length; ++i)
                 {
-                    item = fError_Codes.GetValue(i);
-                    int enumError = (int)item;
+                    int enumError = (int)fError_Codes.GetValue(i);
                     if (errNo == enumError)
                     {
                         error_code = i + firstErrNo;
@@ -155,7 +148,6 @@ namespace flex_licensing
         }
         public CCustomException CreateException(int errorID, String functionName, String trace)
         {
-            CCustomException exception = null;
             int errNo = 0;
             String class_function = null;
 
@@ -169,8 +161,7 @@ namespace flex_licensing
 
             // A negative code with no enum member is cast to uint unchanged, so it wraps to a
             // large value.
-            exception = new CCustomException((uint)errNo, COMP_SOURCE, class_function, trace);
-            return exception;
+            return new CCustomException((uint)errNo, COMP_SOURCE, class_function, trace);
         }
 
         public void Dispose()
