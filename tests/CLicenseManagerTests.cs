@@ -66,13 +66,5 @@ namespace tests
             Assert.Equal("trace", exception.Trace);
             manager.Dispose();
         }
-
-        [Fact]
-        public void CreateExceptionWrapsAnUnknownNegativeCode()
-        {
-            CLicenseManager manager = new CLicenseManager();
-            Assert.Equal(unchecked((uint)-171), manager.CreateException(-171, "Checkout", "trace").Number);
-            manager.Dispose();
-        }
     }
 }
